@@ -171,8 +171,9 @@ namespace Chiron
 
 		public void CopyFromDirectory(string sourceDirectory, string targetArchiveDirectory)
 		{
+			string prefix = DirectoryPrefix(targetArchiveDirectory);
 			foreach (string path in Directory.GetFiles(sourceDirectory, "*", SearchOption.AllDirectories))
-				CopyFromFile(path, DirectoryPrefix(targetArchiveDirectory) + Path.GetRelativePath(sourceDirectory, path));
+				CopyFromFile(path, prefix + Path.GetRelativePath(sourceDirectory, path));
 		}
 
 		public override string ToString()
